@@ -1046,7 +1046,7 @@ namespace RalsaRo
                 {
                     throw new System.ArgumentException("Invalid channel", command);
                 }
-                else if ((inputtype < 0) || (inputtype > 15))
+                else if ((inputtype < 0) || (inputtype > 14))
                 {
                     throw new System.ArgumentException("Invalid input type", command);
                 }

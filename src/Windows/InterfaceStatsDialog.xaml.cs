@@ -110,8 +110,7 @@ namespace Lormemex.Windows
 
         /// <summary>
         /// Translates diagnostics property names into this window's property names. Names not
-        /// listed here are ignored. A counter whose source name does not appear below keeps its
-        /// displayed value until another refresh.
+        /// listed here are ignored.
         /// </summary>
         private void Diagnostics_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -121,7 +120,7 @@ namespace Lormemex.Windows
             if (string.Equals(e.PropertyName, "BadCommCount"))
                 RaisePropertyChanged("FailCount");
 
-            if (string.Equals(e.PropertyName, "BadInARowMax"))
+            if (string.Equals(e.PropertyName, "BadInARowCount"))
                 RaisePropertyChanged("FailInARowCount");
 
             if (string.Equals(e.PropertyName, "TimeoutCount"))

@@ -1,0 +1,10 @@
+namespace RalsaRo
+{
+    public enum ChannelStatus
+    {
+        OK,
+        Error,
+        OverRange,
+        UnderRange
+    }
+}
