@@ -22,20 +22,19 @@ namespace RalsaRo
             iR_IN = 152,
             iR_IN_CAL = 160,
             iT_MAX = 168,
-            iT_MIN = 176,
-            iT_AVG = 200,
-            iQ = 224,
-            iT_STD = 248,
-            iT_DISP = 272,
-            iV_BATT = 296,
-            iChannelNo = 300,
-            iChannelSetNo = 304
+            iT_MIN = 192,
+            iT_AVG = 216,
+            iQ = 240,
+            iT_STD = 264,
+            iT_DISP = 288,
+            iV_BATT = 312,
+            iChannelNo = 316,
+            iChannelSetNo = 320
         };
 
         /// <summary>
         /// Each register is 2 bytes, so a float takes two registers and the index enum below is
-        /// twice the offset from 0x0200. For example, aQ at +120 maps to byte index 240. The index
-        /// enum, however, gives iQ = 224, so block 2 is placed at 224 in the buffer.
+        /// twice the offset from 0x0200. For example, aQ at +120 maps to byte index 240.
         /// </summary>
         public enum talrebex6_wr_address_t // Start of Read memory is 0x0200
         {
@@ -222,7 +221,7 @@ namespace RalsaRo
         };
         private const int talrebex6_memory_size = 24;
         private const int talrebex6_time_memory_size = 24;
-        private const int talrebex6_wr_memory_size = 154 * 2;
+        private const int talrebex6_wr_memory_size = 162 * 2;
         private const int talrebex6_s_memory_size = 138 * 2;
         private const int talrebex6_dr_memory_size = 24;
         private const int talrebex6_unlock_memory_size = 2;
@@ -265,6 +264,7 @@ namespace RalsaRo
         protected bool _PostWritePending;
         protected bool _TimePostWritePending;
         protected bool _SettingsPostWritePending;
+        protected bool _SettingsPostWriteHalfRead;
         protected bool _ModePostWritePending;
         protected bool _CalPostWritePending;
         protected bool _WriteError;
@@ -366,8 +366,8 @@ namespace RalsaRo
         /// Live readings are too large for one read, so they are split into three requests that
         /// cycle through wr_index 0, then 1, then 2. Byte index = 2 * (register address - 0x0200).
         /// Block 0 reads 60 registers (120 bytes) into index 0..119, covering T_IN to V_IN. Block 1
-        /// reads 52 registers (104 bytes) into 120..223, covering V_IN_CAL to T_AVG. Block 2 reads
-        /// 42 registers (84 bytes) into 224..307, which is exactly talrebex6_wr_memory_size.
+        /// reads 60 registers (120 bytes) into 120..239, covering V_IN_CAL to T_AVG. Block 2 reads
+        /// 42 registers (84 bytes) into 240..323, which is exactly talrebex6_wr_memory_size.
         /// </summary>
         void SetupWRRead()
         {
@@ -381,7 +381,7 @@ namespace RalsaRo
                 r1.address1 = (ushort)talrebex6_wr_address_t.aV_IN_CAL;
                 r1.data1 = _WRReadData;
                 r1.index1 = (ushort)talrebex6_wr_index_t.iV_IN_CAL;
-                r1.quantity1 = 52;
+                r1.quantity1 = 60;
                 r1.onfinish = Process;
                 r1.repeat = false;
                 r1.attempt = 0;
@@ -865,12 +865,14 @@ namespace RalsaRo
             {
                 _WritePending--;
                 _SettingsPostWritePending = true;
+                _SettingsPostWriteHalfRead = false;
             }
             else if (_RequestList.FailCount() >= 5)
             {
                 _WriteError = true;
                 _WritePending--;
                 _SettingsPostWritePending = true;
+                _SettingsPostWriteHalfRead = false;
                 return 1;
             }
             return 0;
@@ -1102,7 +1104,7 @@ namespace RalsaRo
             {
                 int ch = (int)args[0];
                 int ColdJunct = (int)args[1];
-                if ((ch < 0) || (ch > 5))
+                if ((ch < 0) || (ch > 3))
                 {
                     throw new System.ArgumentException("Invalid channel", command);
                 }
@@ -1570,12 +1572,19 @@ namespace RalsaRo
                 int Hours = BitConverter.ToInt32(_TimeReadData, (int)talrebex6_time_index_t.iHours);
                 int Days = BitConverter.ToInt32(_TimeReadData, (int)talrebex6_time_index_t.iDays);
                 // The logger stores the month zero-based and the year as an offset from 1900. A
-                // stored month of 0 becomes 1 here. DateTime throws if any field is out of range,
-                // for example day 0 before the clock has been set.
+                // stored month of 0 becomes 1 here. A field out of range, for example day 0 before
+                // the clock has been set, marks the clock as unknown with a default DateTime.
                 int Months = BitConverter.ToInt32(_TimeReadData, (int)talrebex6_time_index_t.iMonth) + 1;
                 int Years = BitConverter.ToInt32(_TimeReadData, (int)talrebex6_time_index_t.iYear) + 1900;
 
-                loggertime = new DateTime(Years, Months, Days, Hours, Min, Seconds);
+                try
+                {
+                    loggertime = new DateTime(Years, Months, Days, Hours, Min, Seconds);
+                }
+                catch (ArgumentOutOfRangeException)
+                {
+                    loggertime = new DateTime();
+                }
 
                 OnPropertyChanged("Time");
                 _TimePostWritePending = false;
@@ -1664,10 +1673,13 @@ namespace RalsaRo
                 // The other half is queued next, so the settings keep cycling.
                 SetupSRead();
 
-                if (s1_valid && s2_valid)
+                // A write has been read back once both halves have arrived after it, so the flag
+                // clears on the second successful half.
+                if (s1_valid && s2_valid && _SettingsPostWriteHalfRead)
                 {
                     _SettingsPostWritePending = false;
                 }
+                _SettingsPostWriteHalfRead = _SettingsPostWritePending;
                 data_valid = s1_valid && s2_valid && wr1_valid && wr2_valid && wr3_valid && dr_valid;
                 // "Settings" is raised after every successful half, even when data_valid is still
                 // false.

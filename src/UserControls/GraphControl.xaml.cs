@@ -265,7 +265,7 @@ namespace Lormemex.UserControls
                 {
                     // Only enabled channels with "OK" status take part in scaling, so a faulty
                     // channel cannot stretch the axis.
-                    if (_PointEnabled[j1] && string.Equals(graphpoints_buffer[i].Status[j1], "OK") && graphpoints_buffer[i].PointValue[j1] != float.NaN)
+                    if (_PointEnabled[j1] && string.Equals(graphpoints_buffer[i].Status[j1], "OK") && !float.IsNaN(graphpoints_buffer[i].PointValue[j1]))
                     {
                         max = Math.Max(graphpoints_buffer[i].PointValue[j1], max);
                         min = Math.Min(graphpoints_buffer[i].PointValue[j1], min);
@@ -438,7 +438,7 @@ namespace Lormemex.UserControls
                             // Both ends must be "OK"; if either sample is not, that segment is
                             // left out.
                             if (_PointEnabled[j1] && string.Equals(graphpoints_buffer[j].Status[j1], "OK") && string.Equals(graphpoints_buffer[j + 1].Status[j1], "OK")
-                                && graphpoints_buffer[j].PointValue[j1] != float.NaN && graphpoints_buffer[j + 1].PointValue[j1] != float.NaN)
+                                && !float.IsNaN(graphpoints_buffer[j].PointValue[j1]) && !float.IsNaN(graphpoints_buffer[j + 1].PointValue[j1]))
                             {
                                 if (UnitsFormat == null)
                                 {
@@ -471,7 +471,7 @@ namespace Lormemex.UserControls
                             for (int j1 = 5; j1 >= 0; j1--)
                             {
                                 /* Last graph point, draw a horizontal line */
-                                if (_PointEnabled[j1] && string.Equals(graphpoints_buffer[j].Status[j1], "OK") && graphpoints_buffer[j].PointValue[j1] != float.NaN)
+                                if (_PointEnabled[j1] && string.Equals(graphpoints_buffer[j].Status[j1], "OK") && !float.IsNaN(graphpoints_buffer[j].PointValue[j1]))
                                 {
                                     if (UnitsFormat == null)
                                     {
@@ -809,6 +809,13 @@ namespace Lormemex.UserControls
                 else if (X0 > yMax) { Y0 = Interp(X0, Y0, X1, Y1, yMax); X0 = yMax; }
             }
 
+            // The x clipping can leave both ends past the same y edge
+            if ( (Y0 < xMin && Y1 < xMin) ||
+                 (Y0 > xMax && Y1 > xMax) )
+            {
+                return;
+            }
+
             if (Y0 == Y1)
             {
                 if (Y0 < xMin) { return; }
@@ -896,8 +903,10 @@ namespace Lormemex.UserControls
                 }
 
                 System.Windows.Point pt = e.GetPosition(this);
-                // A non-zero touchx freezes vertical rescaling until the button is released.
+                // A non-zero touchx freezes vertical rescaling until the button is released; the
+                // capture brings that release here even outside the control.
                 touchx = (int)pt.X;
+                CaptureMouse();
 
                 if (IndexOffset == 0)
                 {
@@ -941,6 +950,7 @@ namespace Lormemex.UserControls
 
         protected override void OnMouseUp(MouseButtonEventArgs e)
         {
+            ReleaseMouseCapture();
             if (graphpoints != null && graphpoints.Count > 0)
             {
                 GraphPoint gp = graphpoints[graphpoints.Count - 1];

@@ -491,14 +491,16 @@ namespace Lormemex.Windows
 
         /// <summary>
         /// The error check comes first, so a failed write stops polling and reports the error while
-        /// the dialog stays open. While a write is still pending, the timer keeps running. Only a
-        /// completed write with no error sets DialogResult and closes.
+        /// the dialog stays open, with OK enabled again for a retry. While a write is still pending,
+        /// the timer keeps running. Only a completed write with no error sets DialogResult and
+        /// closes.
         /// </summary>
         private void dispatcherTimer_Tick(object sender, EventArgs e)
         {
             if ((bool)_device.Command("WriteError"))
             {
                 dispatcherTimer.Stop();
+                ApplyEnabled = true;
                 MessageBox.Show(Lormemex.Models.Translation.Instance.L_SaveError, L_Differential, MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
@@ -508,6 +510,19 @@ namespace Lormemex.Windows
             dispatcherTimer.Stop();
             DialogResult = true;
             this.Close();
+        }
+
+        /// <summary>
+        /// A dialog closed while the write is pending stops polling, so no tick reaches the closed
+        /// window.
+        /// </summary>
+        protected override void OnClosed(EventArgs e)
+        {
+            if (dispatcherTimer != null)
+            {
+                dispatcherTimer.Stop();
+            }
+            base.OnClosed(e);
         }
     }
 }

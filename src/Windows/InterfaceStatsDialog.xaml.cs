@@ -102,10 +102,13 @@ namespace Lormemex.Windows
         public bool? ShowDialog(InterfaceRequestList request_list)
         {
             _request_list = request_list;
-            // Subscribes before showing, so the counters update while the dialog is open.
+            // Subscribes before showing, so the counters update while the dialog is open, and
+            // unsubscribes once it has closed.
             _request_list.Diagnostics.PropertyChanged += Diagnostics_PropertyChanged;
             
-            return base.ShowDialog();
+            bool? result = base.ShowDialog();
+            _request_list.Diagnostics.PropertyChanged -= Diagnostics_PropertyChanged;
+            return result;
         }
 
         /// <summary>

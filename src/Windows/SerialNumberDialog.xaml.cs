@@ -97,15 +97,16 @@ namespace Lormemex.Windows
         }
 
         /// <summary>
-        /// A write error stops polling and keeps the dialog open. A pending write waits for the
-        /// next 100 ms tick. Otherwise the write is confirmed and the dialog closes with
-        /// DialogResult true.
+        /// A write error stops polling and keeps the dialog open, with Apply enabled again for a
+        /// retry. A pending write waits for the next 100 ms tick. Otherwise the write is confirmed
+        /// and the dialog closes with DialogResult true.
         /// </summary>
         private void dispatcherTimer_Tick(object sender, EventArgs e)
         {
             if ((bool)_device.Command("WriteError"))
             {
                 dispatcherTimer.Stop();
+                ApplyEnabled = true;
                 MessageBox.Show(Lormemex.Models.Translation.Instance.L_SaveError, L_SerialNo, MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
@@ -115,6 +116,19 @@ namespace Lormemex.Windows
             dispatcherTimer.Stop();
             DialogResult = true;
             this.Close();
+        }
+
+        /// <summary>
+        /// A dialog closed while the write is pending stops polling, so no tick reaches the closed
+        /// window.
+        /// </summary>
+        protected override void OnClosed(EventArgs e)
+        {
+            if (dispatcherTimer != null)
+            {
+                dispatcherTimer.Stop();
+            }
+            base.OnClosed(e);
         }
     }
 }

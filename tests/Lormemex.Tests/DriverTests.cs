@@ -8,6 +8,9 @@ namespace Lormemex.Tests
     public class DriverTests : LoggerTest
     {
         private const int T_IN = 0x0200;
+        private const int T_MAX = 0x0200 + 84;
+        private const int T_MIN = 0x0200 + 96;
+        private const int T_AVG = 0x0200 + 108;
         private const int T_DISP = 0x0200 + 144;
         private const int DisplayTemp = 12;
         private const int ChannelType = 42;
@@ -31,6 +34,9 @@ namespace Lormemex.Tests
             {
                 SetFloat(T_IN + ch * 2, readings[ch]);
                 SetFloat(T_DISP + ch * 2, readings[ch]);
+                SetFloat(T_MAX + ch * 2, 30f + ch);
+                SetFloat(T_MIN + ch * 2, 10f + ch);
+                SetFloat(T_AVG + ch * 2, 20f + ch);
             }
             logger.Registers[ChannelType + 4] = 7;
             logger.Registers[ChannelType + 5] = 7;
@@ -43,6 +49,9 @@ namespace Lormemex.Tests
             PrinorixTalrebex6 device = Start(1);
 
             Assert.Equal(21.5f, (float)device.Get("T_IN[0]"));
+            Assert.Equal(new[] { 30f, 31f, 32f, 33f, 34f, 35f }, device.wr.T_MAX);
+            Assert.Equal(new[] { 10f, 11f, 12f, 13f, 14f, 15f }, device.wr.T_MIN);
+            Assert.Equal(new[] { 20f, 21f, 22f, 23f, 24f, 25f }, device.wr.T_AVG);
             Assert.Equal(new[] { ChannelStatus.OK, ChannelStatus.OverRange, ChannelStatus.UnderRange, ChannelStatus.OK, ChannelStatus.OK, ChannelStatus.OK },
                 (ChannelStatus[])device.Get("ChannelStatus"));
             Assert.Equal("21.5", device.Command("GetTemperatureString", 0));
@@ -118,6 +127,10 @@ namespace Lormemex.Tests
             Assert.Equal(2, logger.Registers[35]);
             ReadsBack((UInt16)2, () => device.s.LanguageSetting);
 
+            // A clock that was never set holds day 0: the time reads unknown and the link goes on.
+            Assert.NotEqual(new DateTime(), device.Get("LoggerTime"));
+            logger.Registers[0x1100 + 6] = 0;
+            ReadsBack(new DateTime(), () => device.Get("LoggerTime"));
             logger.Registers[0x1100 + 10] = 80;
             Write(device, "SynchroniseTime");
             Assert.Equal(DateTime.Now.Year - 1900, logger.Registers[0x1100 + 10]);
@@ -152,6 +165,8 @@ namespace Lormemex.Tests
             Assert.Throws<ArgumentException>(() => device.Command("SetInputType", 0, 15));
             Assert.Throws<ArgumentException>(() => device.Command("SetDisplayTemp", 0, 3));
             Assert.Throws<ArgumentException>(() => device.Command("SetColdJunction", 0, 2));
+            // Only channels 1-4 have a cold junction; register 28 beyond them is GraphData1.
+            Assert.Throws<ArgumentException>(() => device.Command("SetColdJunction", 4, 0));
             Assert.Throws<ArgumentException>(() => device.Command("SetDisplayInterval", 0, 61));
             Assert.Throws<ArgumentException>(() => device.Command("SetChannelMaths", 0, 6));
             Assert.Throws<ArgumentException>(() => device.Command("SetUserGain", 0, 2.5f));
