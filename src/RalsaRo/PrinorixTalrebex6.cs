@@ -527,49 +527,48 @@ namespace RalsaRo
         }
         /// <summary>
         /// Seconds land at byte 0 and the year at byte 20, matching the talrebex6_time_index_t
-        /// offsets that ProcessTime reads back. The local names do not match the fields they hold:
-        /// Sec holds the year minus 1900, and Years holds the seconds.
+        /// offsets that ProcessTime reads back.
         /// </summary>
         protected void SynchroniseTime()
         {
             // The year is stored as an offset from 1900 and the month as zero-based (January is
             // 0), so ProcessTime adds 1900 and 1 back.
-            byte[] Sec = BitConverter.GetBytes((UInt32)DateTime.Now.Year - 1900);
-            byte[] Min = BitConverter.GetBytes((UInt32)DateTime.Now.Month - 1);
-            byte[] Hours = BitConverter.GetBytes((UInt32)DateTime.Now.Day);
-            byte[] Days = BitConverter.GetBytes((UInt32)DateTime.Now.Hour);
-            byte[] Months = BitConverter.GetBytes((UInt32)DateTime.Now.Minute);
-            byte[] Years = BitConverter.GetBytes((UInt32)DateTime.Now.Second);
+            byte[] Years = BitConverter.GetBytes((UInt32)DateTime.Now.Year - 1900);
+            byte[] Months = BitConverter.GetBytes((UInt32)DateTime.Now.Month - 1);
+            byte[] Days = BitConverter.GetBytes((UInt32)DateTime.Now.Day);
+            byte[] Hours = BitConverter.GetBytes((UInt32)DateTime.Now.Hour);
+            byte[] Minutes = BitConverter.GetBytes((UInt32)DateTime.Now.Minute);
+            byte[] Seconds = BitConverter.GetBytes((UInt32)DateTime.Now.Second);
 
-            _TimeWriteData[20] = Sec[0];
-            _TimeWriteData[21] = Sec[1];
-            _TimeWriteData[22] = Sec[2];
-            _TimeWriteData[23] = Sec[3];
+            _TimeWriteData[(int)talrebex6_time_index_t.iYear] = Years[0];
+            _TimeWriteData[(int)talrebex6_time_index_t.iYear + 1] = Years[1];
+            _TimeWriteData[(int)talrebex6_time_index_t.iYear + 2] = Years[2];
+            _TimeWriteData[(int)talrebex6_time_index_t.iYear + 3] = Years[3];
 
-            _TimeWriteData[16] = Min[0];
-            _TimeWriteData[17] = Min[1];
-            _TimeWriteData[18] = Min[2];
-            _TimeWriteData[19] = Min[3];
+            _TimeWriteData[(int)talrebex6_time_index_t.iMonth] = Months[0];
+            _TimeWriteData[(int)talrebex6_time_index_t.iMonth + 1] = Months[1];
+            _TimeWriteData[(int)talrebex6_time_index_t.iMonth + 2] = Months[2];
+            _TimeWriteData[(int)talrebex6_time_index_t.iMonth + 3] = Months[3];
 
-            _TimeWriteData[12] = Hours[0];
-            _TimeWriteData[13] = Hours[1];
-            _TimeWriteData[14] = Hours[2];
-            _TimeWriteData[15] = Hours[3];
+            _TimeWriteData[(int)talrebex6_time_index_t.iDays] = Days[0];
+            _TimeWriteData[(int)talrebex6_time_index_t.iDays + 1] = Days[1];
+            _TimeWriteData[(int)talrebex6_time_index_t.iDays + 2] = Days[2];
+            _TimeWriteData[(int)talrebex6_time_index_t.iDays + 3] = Days[3];
 
-            _TimeWriteData[8] = Days[0];
-            _TimeWriteData[9] = Days[1];
-            _TimeWriteData[10] = Days[2];
-            _TimeWriteData[11] = Days[3];
+            _TimeWriteData[(int)talrebex6_time_index_t.iHours] = Hours[0];
+            _TimeWriteData[(int)talrebex6_time_index_t.iHours + 1] = Hours[1];
+            _TimeWriteData[(int)talrebex6_time_index_t.iHours + 2] = Hours[2];
+            _TimeWriteData[(int)talrebex6_time_index_t.iHours + 3] = Hours[3];
 
-            _TimeWriteData[4] = Months[0];
-            _TimeWriteData[5] = Months[1];
-            _TimeWriteData[6] = Months[2];
-            _TimeWriteData[7] = Months[3];
+            _TimeWriteData[(int)talrebex6_time_index_t.iMinutes] = Minutes[0];
+            _TimeWriteData[(int)talrebex6_time_index_t.iMinutes + 1] = Minutes[1];
+            _TimeWriteData[(int)talrebex6_time_index_t.iMinutes + 2] = Minutes[2];
+            _TimeWriteData[(int)talrebex6_time_index_t.iMinutes + 3] = Minutes[3];
 
-            _TimeWriteData[0] = Years[0];
-            _TimeWriteData[1] = Years[1];
-            _TimeWriteData[2] = Years[2];
-            _TimeWriteData[3] = Years[3];
+            _TimeWriteData[(int)talrebex6_time_index_t.iSeconds] = Seconds[0];
+            _TimeWriteData[(int)talrebex6_time_index_t.iSeconds + 1] = Seconds[1];
+            _TimeWriteData[(int)talrebex6_time_index_t.iSeconds + 2] = Seconds[2];
+            _TimeWriteData[(int)talrebex6_time_index_t.iSeconds + 3] = Seconds[3];
 
             InterfaceRequest rt = new InterfaceRequest();
             rt.slave = _SlaveAddress;
