@@ -701,7 +701,7 @@ namespace RalsaRo
         }
         protected void SetUserGain(int channel, float gain)
         {
-            byte[] iGain = BitConverter.GetBytes((Single)gain);
+            byte[] iGain = BitConverter.GetBytes(gain);
 
             // A float takes 4 bytes (2 registers) per channel. For channel 5 this gives byte index
             // 228 + 20 = 248 and register 114 + 10 = 124.
@@ -727,7 +727,7 @@ namespace RalsaRo
         }
         protected void SetUserOffset(int channel, float gain)
         {
-            byte[] iOffset = BitConverter.GetBytes((Single)gain);
+            byte[] iOffset = BitConverter.GetBytes(gain);
 
             // Same layout as the user gain: byte index 252 + 4 * channel, register 126 + 2 *
             // channel.
@@ -753,7 +753,7 @@ namespace RalsaRo
         }
         protected void WritePowerOptions(UInt16 idle_time, bool enable)
         {
-            byte[] iIdleTime = BitConverter.GetBytes((UInt16)idle_time);
+            byte[] iIdleTime = BitConverter.GetBytes(idle_time);
 
             int iIndex = (int)talrebex6_s_index_t.iPowerSavingEnable;
             int aAddress = (int)talrebex6_s_address_t.aPowerSavingEnable;
@@ -780,7 +780,7 @@ namespace RalsaRo
         }
         protected void WriteSerialNo(UInt32 serialno)
         {
-            byte[] iSerial = BitConverter.GetBytes((UInt32)serialno);
+            byte[] iSerial = BitConverter.GetBytes(serialno);
 
             // The serial number occupies cal bytes 112..115, which is registers 0x90 + 56 and 0x90
             // + 57.
@@ -807,7 +807,7 @@ namespace RalsaRo
         }
         protected void WriteLanguage(UInt16 language)
         {
-            byte[] iLanguage = BitConverter.GetBytes((UInt16)language);
+            byte[] iLanguage = BitConverter.GetBytes(language);
 
             int iIndex = (int)talrebex6_s_index_t.iLanguageSetting;
             int aAddress = (int)talrebex6_s_address_t.aLanguageSetting;
@@ -1253,8 +1253,8 @@ namespace RalsaRo
                 }
                 else
                 {
-                    Maths = (UInt16)(s.ChannelMaths[ch]);
-                    type = (UInt16)(s.ChannelType[ch]);
+                    Maths = s.ChannelMaths[ch];
+                    type = s.ChannelType[ch];
                     units = "";
 
                     if (Units)
@@ -1282,7 +1282,7 @@ namespace RalsaRo
                             str = "CH" + (ch + 1) + " ΔT/t" + units;
                     }
                     else
-                        str = "CH" + (ch + 1) + "" + units;
+                        str = "CH" + (ch + 1) + units;
 
                     return (str);
                 }
@@ -1433,15 +1433,15 @@ namespace RalsaRo
                 {
                     for (int ch = 0; ch < 6; ch++)
                     {
-                        wr.T_IN[ch] = (float)BitConverter.ToSingle(_WRReadData, ch * 4);
-                        wr.T_n_1[ch] = (float)BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_n_1 + ch * 4);
-                        wr.T_MATHS[ch] = (float)BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_MATHS + ch * 4);
+                        wr.T_IN[ch] = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_IN + ch * 4);
+                        wr.T_n_1[ch] = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_n_1 + ch * 4);
+                        wr.T_MATHS[ch] = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_MATHS + ch * 4);
                     }
                     for (int i = 0; i < 4; i++)
                     {
-                        wr.T_CJ[i] = (float)BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_CJ + i * 4);
-                        wr.V_CJ[i] = (float)BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iV_CJ + i * 4);
-                        wr.V_IN[i] = (float)BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iV_IN + i * 4);
+                        wr.T_CJ[i] = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_CJ + i * 4);
+                        wr.V_CJ[i] = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iV_CJ + i * 4);
+                        wr.V_IN[i] = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iV_IN + i * 4);
 
                     }
                     wr1_valid = true;
@@ -1452,22 +1452,22 @@ namespace RalsaRo
                     for (int ch = 0; ch < 6; ch++)
                     {
                         
-                        wr.T_MAX[ch] = (float)BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_MAX + ch * 4);
-                        wr.T_MIN[ch] = (float)BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_MIN + ch * 4);
-                        wr.T_AVG[ch] = (float)BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_AVG + ch * 4);
+                        wr.T_MAX[ch] = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_MAX + ch * 4);
+                        wr.T_MIN[ch] = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_MIN + ch * 4);
+                        wr.T_AVG[ch] = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_AVG + ch * 4);
 
                     }
                     for (int i = 0; i < 4; i++)
                     {
 
-                        wr.V_IN_CAL[i] = (float)BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iV_IN_CAL + i * 4);
-                        wr.V_IN_COMP[i] = (float)BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iV_IN_COMP + i * 4);
+                        wr.V_IN_CAL[i] = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iV_IN_CAL + i * 4);
+                        wr.V_IN_COMP[i] = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iV_IN_COMP + i * 4);
 
                     }
                     for (int i = 0; i < 2; i++)
                     {
-                        wr.R_IN[i] = (float)BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iR_IN + i * 4);
-                        wr.R_IN_CAL[i] = (float)BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iR_IN_CAL + i * 4);
+                        wr.R_IN[i] = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iR_IN + i * 4);
+                        wr.R_IN_CAL[i] = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iR_IN_CAL + i * 4);
 
                     }
                     wr2_valid = true;
@@ -1479,14 +1479,14 @@ namespace RalsaRo
                     {
 
                         
-                        wr.Q[ch] = (float)BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iQ + ch * 4);
-                        wr.T_STD[ch] = (float)BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_STD + ch * 4);
-                        wr.T_DISP[ch] = (float)BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_DISP + ch * 4);
+                        wr.Q[ch] = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iQ + ch * 4);
+                        wr.T_STD[ch] = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_STD + ch * 4);
+                        wr.T_DISP[ch] = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iT_DISP + ch * 4);
 
                     }
-                    wr.V_BATT = (float)BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iV_BATT + 0 * 4);
-                    wr.ChannelNo = (uint)BitConverter.ToUInt32(_WRReadData, (int)talrebex6_wr_index_t.iChannelNo + 0 * 4);
-                    wr.ChannelSetNo = (uint)BitConverter.ToUInt32(_WRReadData, (int)talrebex6_wr_index_t.iChannelSetNo + 0 * 4);
+                    wr.V_BATT = BitConverter.ToSingle(_WRReadData, (int)talrebex6_wr_index_t.iV_BATT);
+                    wr.ChannelNo = BitConverter.ToUInt32(_WRReadData, (int)talrebex6_wr_index_t.iChannelNo);
+                    wr.ChannelSetNo = BitConverter.ToUInt32(_WRReadData, (int)talrebex6_wr_index_t.iChannelSetNo);
 
                     wr3_valid = true;
                     wr_index = 0;
