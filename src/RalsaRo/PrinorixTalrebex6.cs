@@ -725,9 +725,9 @@ namespace RalsaRo
             _WritePending++;
             _RequestList.InsertNext(rt);
         }
-        protected void SetUserOffset(int channel, float gain)
+        protected void SetUserOffset(int channel, float offset)
         {
-            byte[] iOffset = BitConverter.GetBytes(gain);
+            byte[] iOffset = BitConverter.GetBytes(offset);
 
             // Same layout as the user gain: byte index 252 + 4 * channel, register 126 + 2 *
             // channel.
