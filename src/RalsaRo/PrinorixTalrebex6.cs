@@ -310,7 +310,7 @@ namespace RalsaRo
             rt.data1 = _TimeReadData;
             rt.index1 = 0;
             // Six 32-bit clock fields take 6 * 4 = 24 bytes, which is 12 registers of 2 bytes.
-            rt.quantity1 = 6 * 4 / 2;
+            rt.quantity1 = talrebex6_time_memory_size / 2;
             rt.onfinish = ProcessTime;
             rt.repeat = true;
             rt.attempt = 0;
@@ -322,9 +322,9 @@ namespace RalsaRo
             rAlarmTriggers.address1 = (ushort)talrebex6_dr_address_t.aAlarm1Triggered;
             rAlarmTriggers.data1 = _DRReadData;
             rAlarmTriggers.index1 = 0;
-            // 6 * 2 = 12 registers: six alarm-1 flags followed by six alarm-2 flags, filling the
+            // 12 registers: six alarm-1 flags followed by six alarm-2 flags, filling the
             // 24-byte buffer.
-            rAlarmTriggers.quantity1 = 6 * 2;
+            rAlarmTriggers.quantity1 = talrebex6_dr_memory_size / 2;
             rAlarmTriggers.onfinish = ProcessDR;
             rAlarmTriggers.repeat = true;
             rAlarmTriggers.attempt = 0;
@@ -353,7 +353,7 @@ namespace RalsaRo
             rCal.data1 = _CalReadData;
             rCal.index1 = 0;
             // 58 registers = 116 bytes, which matches talrebex6_cal_memory_size.
-            rCal.quantity1 = (ushort)(6 * 9 + 4); // 6 x 9 + 4 registers = (talrebex6_cal_memory_size/2)
+            rCal.quantity1 = talrebex6_cal_memory_size / 2;
             rCal.onfinish = ProcessCal;
             rCal.repeat = true;
             rCal.attempt = 0;
@@ -576,7 +576,7 @@ namespace RalsaRo
             rt.data2 = _TimeWriteData;
             rt.index2 = 0;
             rt.address2 = (ushort)talrebex6_time_address_t.aSeconds;
-            rt.quantity2 = 6 * 4 / 2;
+            rt.quantity2 = talrebex6_time_memory_size / 2;
             rt.repeat = false;
             rt.attempt = 0;
             rt.onfinish = ProcessTimeWrite;
