@@ -235,9 +235,9 @@ namespace Lormemex.UserControls
         protected void UpdateDraw(DrawingContext drawingContext)
         {
             int gridxstart = gridxorigin - (gridwidth * (graph_buffer_size - 1));
-            // Number of sample spacings across the whole control, so up to waves + 1 newest
-            // samples are gathered; those left of chart_x are clipped when drawn.
-            int waves = (int)this.ActualWidth / gridwidth;
+            // Number of sample spacings across the whole control, so up to sample_spacings + 1
+            // newest samples are gathered; those left of chart_x are clipped when drawn.
+            int sample_spacings = (int)this.ActualWidth / gridwidth;
             int i;
             int j = 0;
 
@@ -249,7 +249,7 @@ namespace Lormemex.UserControls
 
             // Update our graph local graph buffer first
             List<GraphPoint> graphpoints_buffer = new List<GraphPoint>();
-            for (i = 0; i <= waves; i++)
+            for (i = 0; i <= sample_spacings; i++)
             {
                 if (graphpoints == null || i + IndexOffset >= graphpoints.Count)
                 {
@@ -261,14 +261,14 @@ namespace Lormemex.UserControls
                 graphpoints_buffer.Add(graphpoints[(graphpoints.Count - 1) - i - IndexOffset]);
                 graph_buffer_size++;
 
-                for (int j1 = 0; j1 < 6; j1++)
+                for (int ch = 0; ch < 6; ch++)
                 {
                     // Only enabled channels with "OK" status take part in scaling, so a faulty
                     // channel cannot stretch the axis.
-                    if (_PointEnabled[j1] && string.Equals(graphpoints_buffer[i].Status[j1], "OK") && !float.IsNaN(graphpoints_buffer[i].PointValue[j1]))
+                    if (_PointEnabled[ch] && string.Equals(graphpoints_buffer[i].Status[ch], "OK") && !float.IsNaN(graphpoints_buffer[i].PointValue[ch]))
                     {
-                        max = Math.Max(graphpoints_buffer[i].PointValue[j1], max);
-                        min = Math.Min(graphpoints_buffer[i].PointValue[j1], min);
+                        max = Math.Max(graphpoints_buffer[i].PointValue[ch], max);
+                        min = Math.Min(graphpoints_buffer[i].PointValue[ch], min);
                     }
                 }
             }
@@ -303,36 +303,36 @@ namespace Lormemex.UserControls
 
                         // To keep the vertical scale even we'll stick to increments of 10, 20 or 50
                         int[] scaling_factor = { 1, 2, 5 };
-                        // Entry i1 is the ratio from step i1 down to the next smaller step: 5 to 2
-                        // is 2.5, 2 to 1 is 2, 10 to 5 is 2.
+                        // Entry factor_index is the ratio from that step down to the next smaller
+                        // step: 5 to 2 is 2.5, 2 to 1 is 2, 10 to 5 is 2.
                         float[] initial_grid_height_factor = { 2, 2, 2.5f };
 
                         // Finds the smallest 1-2-5 step at least as large as the range: range 37
                         // tries 1, 2, 5, 10, 20 and stops at heightscale 50.
                         int mult = 1;
-                        int i1 = 0;
-                        heightscale = scaling_factor[i1];
+                        int factor_index = 0;
+                        heightscale = scaling_factor[factor_index];
                         while (true)
                         {
                             // With ranges under 5 this can exit first, rounding range up to 1, 2
                             // or 5 and leaving heightscale at 1.
-                            if (range < scaling_factor[i1])
+                            if (range < scaling_factor[factor_index])
                             {
-                                range = scaling_factor[i1];
+                                range = scaling_factor[factor_index];
                                 break;
                             }
 
-                            if (range <= (scaling_factor[i1] * mult))
+                            if (range <= (scaling_factor[factor_index] * mult))
                             {
-                                heightscale = (scaling_factor[i1] * mult);
+                                heightscale = (scaling_factor[factor_index] * mult);
                                 break;
                             }
 
-                            i1++;
-                            if (i1 > scaling_factor.Length - 1)
+                            factor_index++;
+                            if (factor_index > scaling_factor.Length - 1)
                             {
                                 mult *= 10;
-                                i1 = 0;
+                                factor_index = 0;
                             }
                         }
 
@@ -346,8 +346,8 @@ namespace Lormemex.UserControls
                         while (true)
                         {
 
-                            int new_heightscale = (int)((float)heightscale / initial_grid_height_factor[i1]);
-                            int new_gridheight = (int)((float)gridheight / initial_grid_height_factor[i1]);
+                            int new_heightscale = (int)((float)heightscale / initial_grid_height_factor[factor_index]);
+                            int new_gridheight = (int)((float)gridheight / initial_grid_height_factor[factor_index]);
 
                             // heightscale stays an integer of at least 1, and grid lines stay at
                             // least two text heights apart.
@@ -356,11 +356,11 @@ namespace Lormemex.UserControls
                                 heightscale = new_heightscale;
                                 gridheight = new_gridheight;
 
-                                i1--;
-                                if (i1 < 0)
+                                factor_index--;
+                                if (factor_index < 0)
                                 {
                                     mult /= 10;
-                                    i1 = 2;
+                                    factor_index = 2;
                                 }
                             }
                             else
@@ -412,33 +412,33 @@ namespace Lormemex.UserControls
                     // Pixel offset from the right edge comes from timestamps, not sample index: a
                     // sample 3 s older than the newest sits 3 * gridwidth to the left, and a pause
                     // in logging leaves a gap.
-                    int time0 = (int)(graphpoints_buffer[0].PointTime - graphpoints_buffer[j].PointTime) * gridwidth / 1;
+                    int pixel_offset0 = (int)(graphpoints_buffer[0].PointTime - graphpoints_buffer[j].PointTime) * gridwidth / 1;
 
                     // PointTime is in seconds since the Unix epoch, so guidelines fall on every
                     // multiple of 10 s; timestamp 0 is skipped.
                     if (graphpoints_buffer[j].PointTime % 10 == 0 && graphpoints_buffer[j].PointTime != 0
-                        && (gridxorigin - time0) >= chart_x)
+                        && (gridxorigin - pixel_offset0) >= chart_x)
                     {
                         /* Draw a guideline every 10 seconds iif it is in the chart region*/
                         drawingContext.DrawLine(
                             new Pen(Brushes.LightGray, 1),
-                            new System.Windows.Point(gridxorigin - time0, 0),
-                            new System.Windows.Point(gridxorigin - time0, chart_height - 1));
+                            new System.Windows.Point(gridxorigin - pixel_offset0, 0),
+                            new System.Windows.Point(gridxorigin - pixel_offset0, chart_height - 1));
                     }
 
                     // j + 1 exists only while this is not the oldest buffered sample.
                     if (i != gridxstart)
                     {
                         /* Draw points, if one of the values is discontinuous use a dotted line */
-                        int time1 = (int)(graphpoints_buffer[0].PointTime - graphpoints_buffer[j + 1].PointTime) * gridwidth / 1;
+                        int pixel_offset1 = (int)(graphpoints_buffer[0].PointTime - graphpoints_buffer[j + 1].PointTime) * gridwidth / 1;
 
                         // Drawn from 5 down to 0, so channel 0 is painted last and stays on top.
-                        for (int j1 = 5; j1 >= 0; j1--)
+                        for (int ch = 5; ch >= 0; ch--)
                         {
                             // Both ends must be "OK"; if either sample is not, that segment is
                             // left out.
-                            if (_PointEnabled[j1] && string.Equals(graphpoints_buffer[j].Status[j1], "OK") && string.Equals(graphpoints_buffer[j + 1].Status[j1], "OK")
-                                && !float.IsNaN(graphpoints_buffer[j].PointValue[j1]) && !float.IsNaN(graphpoints_buffer[j + 1].PointValue[j1]))
+                            if (_PointEnabled[ch] && string.Equals(graphpoints_buffer[j].Status[ch], "OK") && string.Equals(graphpoints_buffer[j + 1].Status[ch], "OK")
+                                && !float.IsNaN(graphpoints_buffer[j].PointValue[ch]) && !float.IsNaN(graphpoints_buffer[j + 1].PointValue[ch]))
                             {
                                 if (UnitsFormat == null)
                                 {
@@ -447,45 +447,45 @@ namespace Lormemex.UserControls
                                     // chart.
                                     TrimmedLine(
                                     drawingContext,
-                                    gridxorigin - time0, yorigin - (int)(graphpoints_buffer[j].PointValue[j1] * gridheight / heightscale),
-                                    gridxorigin - time1, yorigin - (int)(graphpoints_buffer[j + 1].PointValue[j1] * gridheight / heightscale),
-                                    _PointColour[j1]);
+                                    gridxorigin - pixel_offset0, yorigin - (int)(graphpoints_buffer[j].PointValue[ch] * gridheight / heightscale),
+                                    gridxorigin - pixel_offset1, yorigin - (int)(graphpoints_buffer[j + 1].PointValue[ch] * gridheight / heightscale),
+                                    _PointColour[ch]);
                                 }
                                 else
                                 {
                                     TrimmedLine(
                                     drawingContext,
-                                    gridxorigin - time0, yorigin - (int)(UnitsFormat(graphpoints_buffer[j].PointValue[j1]) * gridheight / heightscale),
-                                    gridxorigin - time1, yorigin - (int)(UnitsFormat(graphpoints_buffer[j + 1].PointValue[j1]) * gridheight / heightscale),
-                                    _PointColour[j1]);
+                                    gridxorigin - pixel_offset0, yorigin - (int)(UnitsFormat(graphpoints_buffer[j].PointValue[ch]) * gridheight / heightscale),
+                                    gridxorigin - pixel_offset1, yorigin - (int)(UnitsFormat(graphpoints_buffer[j + 1].PointValue[ch]) * gridheight / heightscale),
+                                    _PointColour[ch]);
                                 }
                             }
                         }
                     }
                     else
                     {
-                        if ((gridxorigin - time0) >= chart_x)
+                        if ((gridxorigin - pixel_offset0) >= chart_x)
                         {
                             // The oldest sample gets a 1 px stub, so a lone sample still shows; it
                             // is checked only against the left edge, not vertically.
-                            for (int j1 = 5; j1 >= 0; j1--)
+                            for (int ch = 5; ch >= 0; ch--)
                             {
                                 /* Last graph point, draw a horizontal line */
-                                if (_PointEnabled[j1] && string.Equals(graphpoints_buffer[j].Status[j1], "OK") && !float.IsNaN(graphpoints_buffer[j].PointValue[j1]))
+                                if (_PointEnabled[ch] && string.Equals(graphpoints_buffer[j].Status[ch], "OK") && !float.IsNaN(graphpoints_buffer[j].PointValue[ch]))
                                 {
                                     if (UnitsFormat == null)
                                     {
                                         drawingContext.DrawLine(
-                                                new Pen(_PointColour[j1], 1),
-                                                new System.Windows.Point(gridxorigin - time0, yorigin - (graphpoints_buffer[j].PointValue[j1] * gridheight / heightscale)),
-                                                new System.Windows.Point(gridxorigin - time0 - 1, yorigin - (graphpoints_buffer[j].PointValue[j1] * gridheight / heightscale)));
+                                                new Pen(_PointColour[ch], 1),
+                                                new System.Windows.Point(gridxorigin - pixel_offset0, yorigin - (graphpoints_buffer[j].PointValue[ch] * gridheight / heightscale)),
+                                                new System.Windows.Point(gridxorigin - pixel_offset0 - 1, yorigin - (graphpoints_buffer[j].PointValue[ch] * gridheight / heightscale)));
                                     }
                                     else
                                     {
                                         drawingContext.DrawLine(
-                                                new Pen(_PointColour[j1], 1),
-                                                new System.Windows.Point(gridxorigin - time0, yorigin - (UnitsFormat.Invoke(graphpoints_buffer[j].PointValue[j1]) * gridheight / heightscale)),
-                                                new System.Windows.Point(gridxorigin - time0 - 1, yorigin - (UnitsFormat.Invoke(graphpoints_buffer[j].PointValue[j1]) * gridheight / heightscale)));
+                                                new Pen(_PointColour[ch], 1),
+                                                new System.Windows.Point(gridxorigin - pixel_offset0, yorigin - (UnitsFormat.Invoke(graphpoints_buffer[j].PointValue[ch]) * gridheight / heightscale)),
+                                                new System.Windows.Point(gridxorigin - pixel_offset0 - 1, yorigin - (UnitsFormat.Invoke(graphpoints_buffer[j].PointValue[ch]) * gridheight / heightscale)));
                                     }
                                 }
                             }
@@ -496,13 +496,13 @@ namespace Lormemex.UserControls
 
                 j = 0;
                 // Ten sample widths, which is two label widths given how gridwidth is derived.
-                int hours_pixel_draw = 10 * gridwidth;
-                int textx = gridxorigin - (hours_pixel_draw / 2);
+                int label_spacing = 10 * gridwidth;
+                int textx = gridxorigin - (label_spacing / 2);
                 for (i = gridxorigin; i >= gridxstart; i -= gridwidth)
                 {
-                    int time0 = (int)(graphpoints_buffer[0].PointTime - graphpoints_buffer[j].PointTime) * gridwidth / 1;
+                    int pixel_offset0 = (int)(graphpoints_buffer[0].PointTime - graphpoints_buffer[j].PointTime) * gridwidth / 1;
 
-                    if (graphpoints_buffer[j].PointTime % 10 == 0 && graphpoints_buffer[j].PointTime != 0 && (gridxorigin - time0) >= chart_x)
+                    if (graphpoints_buffer[j].PointTime % 10 == 0 && graphpoints_buffer[j].PointTime != 0 && (gridxorigin - pixel_offset0) >= chart_x)
                     {
                         string time_ss;
                         // No time-zone conversion is applied to PointTime.
@@ -511,17 +511,17 @@ namespace Lormemex.UserControls
 
                         FormattedText formattedText = GetFormattedText(time_ss);
                         // Half the label width, used to centre the label.
-                        uint colonsize = (uint)(formattedText.Width / 2 + 1);
-                        textx = gridxorigin - time0 - (hours_pixel_draw / 2);
+                        uint half_width = (uint)(formattedText.Width / 2 + 1);
+                        textx = gridxorigin - pixel_offset0 - (label_spacing / 2);
                         if (textx < chart_x)
                         {
-                            // The x position reduces to gridxorigin - time0 - colonsize, which
-                            // centres the label under its guideline.
-                            drawingContext.DrawText(formattedText, new System.Windows.Point(chart_x + hours_pixel_draw / 2 - (chart_x - textx) - colonsize, chart_height + _xAxisTextOffset));
+                            // The x position reduces to gridxorigin - pixel_offset0 - half_width,
+                            // which centres the label under its guideline.
+                            drawingContext.DrawText(formattedText, new System.Windows.Point(chart_x + label_spacing / 2 - (chart_x - textx) - half_width, chart_height + _xAxisTextOffset));
                         }
                         else
                         {
-                            drawingContext.DrawText(formattedText, new System.Windows.Point(chart_x + hours_pixel_draw / 2 - (chart_x - textx) - colonsize, chart_height + _xAxisTextOffset));
+                            drawingContext.DrawText(formattedText, new System.Windows.Point(chart_x + label_spacing / 2 - (chart_x - textx) - half_width, chart_height + _xAxisTextOffset));
                         }
                     }
                     j++;
@@ -553,25 +553,25 @@ namespace Lormemex.UserControls
         private void DrawAxisTitles(DrawingContext drawingContext)
         {
             // Title for x axis
-            string l0;
+            string label;
 
-            l0 = this.L_XAxis;
+            label = this.L_XAxis;
 
-            FormattedText formattedText = GetFormattedText(l0);
+            FormattedText formattedText = GetFormattedText(label);
 
             // Drawn in the middle, below the x axis labels
             drawingContext.DrawText(formattedText, new Point(chart_x + (chart_width / 2) - (formattedText.Width / 2), chart_height + (_xAxisTextOffset * 2) + formattedText.Height));
 
             // Title for y axis
-            l0 = this.L_YAxis;
+            label = this.L_YAxis;
             
             if(GetUnitString != null)
             {
                 // The unit follows the title in parentheses with no space.
-                l0 += "(" + GetUnitString() + ")";
+                label += "(" + GetUnitString() + ")";
             }
 
-            formattedText = GetFormattedText(l0);
+            formattedText = GetFormattedText(label);
 
             // Angle text by -90 degrees to aling with y-axis label
             RotateTransform rotateTransform = new RotateTransform();
@@ -603,7 +603,7 @@ namespace Lormemex.UserControls
 
         private void DrawYAxisLabels(DrawingContext drawingContext)
         {
-            string l0;
+            string label;
 
             // Label values are 0 at yorigin and drop by heightscale for each grid line below it,
             // so every label is a multiple of heightscale, for example -5, 0, 5 with step 5.
@@ -629,25 +629,25 @@ namespace Lormemex.UserControls
 
                 if (GetUnitString != null)
                 {
-                    l0 = String.Format("{0:F1}{1}", temp, GetUnitString());
+                    label = String.Format("{0:F1}{1}", temp, GetUnitString());
                 }
                 else
                 {
-                    l0 = String.Format("{0:F1}", temp); 
+                    label = String.Format("{0:F1}", temp); 
                 }
 
-                FormattedText formattedText = GetFormattedText(l0);
+                FormattedText formattedText = GetFormattedText(label);
                 // Half the text height, so each label is centred on its line.
-                uint colonsize = (uint)(formattedText.Height / 2 + 1);
+                uint half_height = (uint)(formattedText.Height / 2 + 1);
 
                 if ((yorigintop - (gridheight / 2)) < 0)
                 {
-                    drawingContext.DrawText(formattedText, new System.Windows.Point(_yAxisTextOffset + formattedText.Height, yorigintop - colonsize));
+                    drawingContext.DrawText(formattedText, new System.Windows.Point(_yAxisTextOffset + formattedText.Height, yorigintop - half_height));
                 }
                 else
                 {
                     // Position them in the middle of the line
-                    drawingContext.DrawText(formattedText, new System.Windows.Point(_yAxisTextOffset + formattedText.Height, yorigintop - colonsize));
+                    drawingContext.DrawText(formattedText, new System.Windows.Point(_yAxisTextOffset + formattedText.Height, yorigintop - half_height));
                 }
 
                 yorigintop -= gridheight;
@@ -658,7 +658,7 @@ namespace Lormemex.UserControls
 
         private void RedrawGrid(DrawingContext drawingContext)
         {
-            string l0;
+            string label;
 
             float temp = 0;
             // This walk must match DrawYAxisLabels, so the measured widths belong to the labels
@@ -691,14 +691,14 @@ namespace Lormemex.UserControls
 
                     if (this.GetUnitString != null)
                     {
-                        l0 = String.Format("{0:F1}{1}", min, this.GetUnitString());
+                        label = String.Format("{0:F1}{1}", min, this.GetUnitString());
                     }
                     else
                     {
-                        l0 = String.Format("{0:F1}", min);
+                        label = String.Format("{0:F1}", min);
                     }
 
-                    FormattedText formattedText = GetFormattedText(l0);
+                    FormattedText formattedText = GetFormattedText(label);
 
                     y_axis_text_width = (int)formattedText.Width;
 
@@ -712,14 +712,14 @@ namespace Lormemex.UserControls
 
                     if (this.GetUnitString != null)
                     {
-                        l0 = String.Format("{0:F1}{1}", max, this.GetUnitString());
+                        label = String.Format("{0:F1}{1}", max, this.GetUnitString());
                     }
                     else
                     {
-                        l0 = String.Format("{0:F1}", max);
+                        label = String.Format("{0:F1}", max);
                     }
 
-                    formattedText = GetFormattedText(l0);
+                    formattedText = GetFormattedText(label);
 
                     int width = (int)formattedText.Width;
 
