@@ -75,8 +75,7 @@ namespace Lormemex.UserControls
 
             // A sample time label is measured once, so grid spacing follows the font instead of
             // fixed pixels.
-            string dummyTime = "00:00:00";
-            FormattedText formattedTime = GetFormattedText(dummyTime);
+            FormattedText formattedTime = GetFormattedText("00:00:00");
 
             int timeWidth = (int)formattedTime.Width;
 
@@ -338,7 +337,7 @@ namespace Lormemex.UserControls
 
                         // The height scale will determine the height, decrease (zoom in) until we would be left with 
                         // less than 2 grid spacings
-                        gridheight = (int)(((float)heightscale / range) * (chart_height - text_height));
+                        gridheight = (int)((heightscale / range) * (chart_height - text_height));
 
                         // Continuing the range 37 example with 300 usable px: gridheight starts at
                         // 50 / 37 * 300 = 405, then steps 20/162, 10/81 and 5/40 are kept, and
@@ -346,8 +345,8 @@ namespace Lormemex.UserControls
                         while (true)
                         {
 
-                            int new_heightscale = (int)((float)heightscale / initial_grid_height_factor[factor_index]);
-                            int new_gridheight = (int)((float)gridheight / initial_grid_height_factor[factor_index]);
+                            int new_heightscale = (int)(heightscale / initial_grid_height_factor[factor_index]);
+                            int new_gridheight = (int)(gridheight / initial_grid_height_factor[factor_index]);
 
                             // heightscale stays an integer of at least 1, and grid lines stay at
                             // least two text heights apart.
@@ -412,7 +411,7 @@ namespace Lormemex.UserControls
                     // Pixel offset from the right edge comes from timestamps, not sample index: a
                     // sample 3 s older than the newest sits 3 * gridwidth to the left, and a pause
                     // in logging leaves a gap.
-                    int pixel_offset0 = (int)(graphpoints_buffer[0].PointTime - graphpoints_buffer[j].PointTime) * gridwidth / 1;
+                    int pixel_offset0 = (int)(graphpoints_buffer[0].PointTime - graphpoints_buffer[j].PointTime) * gridwidth;
 
                     // PointTime is in seconds since the Unix epoch, so guidelines fall on every
                     // multiple of 10 s; timestamp 0 is skipped.
@@ -430,7 +429,7 @@ namespace Lormemex.UserControls
                     if (i != gridxstart)
                     {
                         /* Draw points, if one of the values is discontinuous use a dotted line */
-                        int pixel_offset1 = (int)(graphpoints_buffer[0].PointTime - graphpoints_buffer[j + 1].PointTime) * gridwidth / 1;
+                        int pixel_offset1 = (int)(graphpoints_buffer[0].PointTime - graphpoints_buffer[j + 1].PointTime) * gridwidth;
 
                         // Drawn from 5 down to 0, so channel 0 is painted last and stays on top.
                         for (int ch = 5; ch >= 0; ch--)
@@ -500,7 +499,7 @@ namespace Lormemex.UserControls
                 int textx = gridxorigin - (label_spacing / 2);
                 for (i = gridxorigin; i >= gridxstart; i -= gridwidth)
                 {
-                    int pixel_offset0 = (int)(graphpoints_buffer[0].PointTime - graphpoints_buffer[j].PointTime) * gridwidth / 1;
+                    int pixel_offset0 = (int)(graphpoints_buffer[0].PointTime - graphpoints_buffer[j].PointTime) * gridwidth;
 
                     if (graphpoints_buffer[j].PointTime % 10 == 0 && graphpoints_buffer[j].PointTime != 0 && (gridxorigin - pixel_offset0) >= chart_x)
                     {
@@ -855,7 +854,7 @@ namespace Lormemex.UserControls
         private int Interp(int a0, int b0, int a1, int b1, int a)
         {
             // Basic y = mx + c
-            float m = (float)(b1 - b0) / (float)(a1 - a0);
+            float m = (float)(b1 - b0) / (a1 - a0);
             float c = b0 - (m * a0);
 
             return (int)((m * a) + c);
@@ -923,7 +922,7 @@ namespace Lormemex.UserControls
                     // Samples logged since Time_n_1 are added to the offset so the view stays on
                     // the same data, counting one sample per elapsed second: offset 20 plus 5 s
                     // becomes 25.
-                    int time0 = (int)(gp.PointTime - Time_n_1) / 1;
+                    int time0 = (int)(gp.PointTime - Time_n_1);
 
                     int newidx = IndexOffset + time0;
 
@@ -954,7 +953,7 @@ namespace Lormemex.UserControls
             if (graphpoints != null && graphpoints.Count > 0)
             {
                 GraphPoint gp = graphpoints[graphpoints.Count - 1];
-                int time0 = (int)(gp.PointTime - Time_n_1) / 1;
+                int time0 = (int)(gp.PointTime - Time_n_1);
                 int newidx = IndexOffset + time0;
 
                 // With fewer than three points Count - 3 is negative, and the view is reset.
@@ -1009,7 +1008,7 @@ namespace Lormemex.UserControls
                     {
                         /* Set the last time stamp */
                         GraphPoint gp = graphpoints[graphpoints.Count - 1];
-                        int time0 = (int)(gp.PointTime - Time_n_1) / 1;
+                        int time0 = (int)(gp.PointTime - Time_n_1);
 
                         int newidx = (delta_x / gridwidth) + IndexOffset + time0;
 
