@@ -922,9 +922,9 @@ namespace Lormemex.UserControls
                     // Samples logged since Time_n_1 are added to the offset so the view stays on
                     // the same data, counting one sample per elapsed second: offset 20 plus 5 s
                     // becomes 25.
-                    int time0 = (int)(gp.PointTime - Time_n_1);
+                    int elapsed = (int)(gp.PointTime - Time_n_1);
 
-                    int newidx = IndexOffset + time0;
+                    int newidx = IndexOffset + elapsed;
 
                     // Keeps the newest shown index, Count - 1 - offset, at 2 or more, so at least
                     // three samples remain visible.
@@ -953,8 +953,8 @@ namespace Lormemex.UserControls
             if (graphpoints != null && graphpoints.Count > 0)
             {
                 GraphPoint gp = graphpoints[graphpoints.Count - 1];
-                int time0 = (int)(gp.PointTime - Time_n_1);
-                int newidx = IndexOffset + time0;
+                int elapsed = (int)(gp.PointTime - Time_n_1);
+                int newidx = IndexOffset + elapsed;
 
                 // With fewer than three points Count - 3 is negative, and the view is reset.
                 if (newidx > (graphpoints.Count - 3))
@@ -1008,9 +1008,9 @@ namespace Lormemex.UserControls
                     {
                         /* Set the last time stamp */
                         GraphPoint gp = graphpoints[graphpoints.Count - 1];
-                        int time0 = (int)(gp.PointTime - Time_n_1);
+                        int elapsed = (int)(gp.PointTime - Time_n_1);
 
-                        int newidx = (delta_x / gridwidth) + IndexOffset + time0;
+                        int newidx = (delta_x / gridwidth) + IndexOffset + elapsed;
 
                         if (newidx > (graphpoints.Count - 3))
                         {
@@ -1023,7 +1023,7 @@ namespace Lormemex.UserControls
                         }
 
                         // Redraws only when the clamped offset actually moved.
-                        if (newidx != IndexOffset + time0)
+                        if (newidx != IndexOffset + elapsed)
                         {
                             System.Windows.Application.Current.Dispatcher.Invoke(
                                 new Action(InvalidateVisual));
